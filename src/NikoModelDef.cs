@@ -7,7 +7,6 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using NikoCharacterMod.Util;
 using LBoL.Base;
-using LBoL.Presentation;
 
 namespace NikoCharacterMod
 {

@@ -6,7 +6,6 @@ using LBoLEntitySideloader.Attributes;
 using LBoL.Core.Units;
 using LBoL.Core;
 using LBoL.Base;
-using LBoLEntitySideloader.Utils;
 using NikoCharacterMod;
 using NikoCharacterMod.Util;
 using UnityEngine;
@@ -30,10 +29,10 @@ namespace NikoCharacterMod
         }
 
         /// <summary>
-        /// Sprites for portraits and the spell sprite come from the sideloader's folder under
-        /// "Niko", not from this plugin's folder.
+        /// Sprites for portraits and the spell sprite come from the "Niko" folder beside this
+        /// plugin's dll.
         /// </summary>
-        public static DirectorySource dir = new DirectorySource("neo.lbol.frameworks.entitySideloader", "Niko");
+        public static DirectorySource dir = new DirectorySource(PInfo.GUID, "Niko");
         public static string name = "Niko";
 
         public override PlayerImages LoadPlayerImages()

@@ -11,10 +11,8 @@ using LBoL.Base;
 using LBoL.Core.Battle;
 using UnityEngine;
 using System.Collections;
-using LBoL.EntityLib.StatusEffects.Neutral.NoColor;
-using LBoL.Core.SaveData;
 using LBoL.Core.Battle.BattleActions;
-using LBoL.EntityLib.EnemyUnits.Normal;
+using LBoL.Core.Cards;
 using NikoCharacterMod.Util;
 namespace NikoCharacterMod.Status
 {

@@ -12,10 +12,7 @@ using LBoL.Base;
 using LBoL.Core.Battle;
 using UnityEngine;
 using System.Collections;
-using LBoL.EntityLib.StatusEffects.Neutral.NoColor;
-using LBoL.Core.SaveData;
 using LBoL.Core.Battle.BattleActions;
-using LBoL.EntityLib.EnemyUnits.Normal;
 using NikoCharacterMod.Util;
 
 
@@ -123,8 +120,8 @@ namespace NikoCharacterMod.Status
                 var effects = Library.EnumerateStatusEffectTypes().Where(status => status.Item2.HasLevel).ToList();
 
                 // The battle card RNG keeps the rolls tied to the run's seed; the upper bound is
-                // exclusive.
-                var idx = base.GameRun.BattleCardRng.NextInt(0, effects.Count());
+                // inclusive.
+                var idx = base.GameRun.BattleCardRng.NextInt(0, effects.Count() - 1);
 
                 var randomse = effects[idx].Item2;
                 TemporaryStatuses.Add(randomse.Id);

@@ -10,10 +10,7 @@ using LBoL.Core.Units;
 using LBoL.Base;
 using LBoL.Core.Battle;
 using UnityEngine;
-using LBoL.EntityLib.StatusEffects.Neutral.NoColor;
-using LBoL.Core.SaveData;
 using LBoL.Core.Battle.BattleActions;
-using LBoL.EntityLib.EnemyUnits.Normal;
 using NikoCharacterMod.Util;
 
 namespace NikoCharacterMod.Status

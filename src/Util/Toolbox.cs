@@ -2,7 +2,6 @@ using LBoL.Core.Cards;
 using LBoL.Core.Units;
 using LBoLEntitySideloader.Resource;
 using LBoL.EntityLib.Cards.Neutral.Black;
-using LBoL.Presentation.UI.Widgets;
 using NikoCharacterMod.Status;
 
 namespace NikoCharacterMod.Util
