@@ -48,7 +48,6 @@ namespace LBoL.Base
         public int Black { get => this[ManaColor.Black]; set => this[ManaColor.Black] = value; }
         public int Colorless { get => this[ManaColor.Colorless]; set => this[ManaColor.Colorless] = value; }
         IEnumerable<(ManaColor Color, int Amount)> Amounts { get { var group = this; return colors.Select(c => (c, group[c])); } }
-        public ManaColor MaxColor => Amounts.OrderByDescending(p => p.Amount).First().Color;
 
         /// <summary>One colour for each unit of mana.</summary>
         public IEnumerable<ManaColor> EnumerateComponents() => Amounts.SelectMany(p => Enumerable.Repeat(p.Color, p.Amount));

@@ -90,9 +90,9 @@ namespace NikoCharacterMod.Exhibits
             /// </summary>
             protected override void OnEnterBattle()
             {
-                base.ReactBattleEvent<LBoL.Core.CardsAddingToDrawZoneEventArgs>(base.Battle.CardsAddingToDrawZone, new LBoL.Core.Battle.EventSequencedReactor<CardsAddingToDrawZoneEventArgs>(this.CardsAdded_Draw));
-                base.ReactBattleEvent<LBoL.Core.CardsEventArgs>(base.Battle.CardsAddingToDiscard, new LBoL.Core.Battle.EventSequencedReactor<CardsEventArgs>(this.CardsAdded));
-                base.ReactBattleEvent<LBoL.Core.CardsEventArgs>(base.Battle.CardsAddingToHand, new LBoL.Core.Battle.EventSequencedReactor<CardsEventArgs>(this.CardsAdded));
+                base.ReactBattleEvent<LBoL.Core.CardsAddingToDrawZoneEventArgs>(base.Battle.CardsAddingToDrawZone, this.CardsAdded_Draw);
+                base.ReactBattleEvent<LBoL.Core.CardsEventArgs>(base.Battle.CardsAddingToDiscard, this.CardsAdded);
+                base.ReactBattleEvent<LBoL.Core.CardsEventArgs>(base.Battle.CardsAddingToHand, this.CardsAdded);
             }
 
             private void CardAdded(LBoL.Core.Cards.Card card)
@@ -101,14 +101,11 @@ namespace NikoCharacterMod.Exhibits
                 // Status cards are left at full cost.
                 if (card.CardType != LBoL.Base.CardType.Status)
                 {
-                    LBoL.Base.ManaColor original = card.Cost.MaxColor;
-
                     // Removes one randomly chosen mana unit from this turn's cost; a cost of 1
                     // white plus 2 colorless might lose the white or one colorless. A free card
                     // samples nothing and keeps cost 0.
-                    card.DecreaseTurnCost(LBoL.Base.ManaGroup.FromComponents(from x in card.Cost.EnumerateComponents()
-                                                                             .SampleManyOrAll(1, card.BattleRng)
-                                                                             select x));
+                    card.DecreaseTurnCost(LBoL.Base.ManaGroup.FromComponents(card.Cost.EnumerateComponents()
+                                                                             .SampleManyOrAll(1, card.BattleRng)));
                     card.NotifyChanged();
                 }
 
