@@ -82,7 +82,7 @@ namespace NikoCharacterMod.Status
         {
             // Summon exiles and exiled Shadows are skipped; without the Shadow check, exiling a
             // generated Shadow would create more in an endless chain.
-            if (!(args.Cause == ActionCause.Summon) && !(args.Card is LBoL.EntityLib.Cards.Neutral.Black.Shadow))
+            if (args.Cause != ActionCause.Summon && !(args.Card is LBoL.EntityLib.Cards.Neutral.Black.Shadow))
             {
                 List<Card> list = new List<Card>();
                 // Level 2 means that each exile adds two Shadows to the hand.

@@ -121,7 +121,7 @@ namespace NikoCharacterMod.Status
 
                 // The battle card RNG keeps the rolls tied to the run's seed; the upper bound is
                 // inclusive.
-                var idx = base.GameRun.BattleCardRng.NextInt(0, effects.Count() - 1);
+                var idx = base.GameRun.BattleCardRng.NextInt(0, effects.Count - 1);
 
                 var randomse = effects[idx].Item2;
                 TemporaryStatuses.Add(randomse.Id);
