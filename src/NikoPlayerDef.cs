@@ -59,7 +59,7 @@ namespace NikoCharacterMod
         public override PlayerUnitConfig MakeConfig()
         {
             // Reimu's config is copied only to borrow her two ultimate skills.
-            var result = PlayerUnitConfig.FromId("Reimu").Copy();
+            var reimuConfig = PlayerUnitConfig.FromId("Reimu").Copy();
             // Positional arguments: both starting decks hold ten cards, the two starting exhibits
             // are ShiningSun and ShatteredSun, and the starting mana is two white plus two black.
             var info = new PlayerUnitConfig(
@@ -78,8 +78,8 @@ namespace NikoCharacterMod
                 },
                 10,
                 0,
-                result.UltimateSkillA,
-                result.UltimateSkillB,
+                reimuConfig.UltimateSkillA,
+                reimuConfig.UltimateSkillB,
                 "ShiningSun",
                 "ShatteredSun",
                 new List<string> { "Shoot", "Shoot", "Boundary", "Boundary", "ReimuAttackW", "ReimuAttackW", "MarisaBlockB", "MarisaBlockB", "MarisaBlockB", "WhereTheresLight" },

@@ -63,9 +63,9 @@ namespace NikoCharacterMod.Util
         /// <summary>
         /// Model and status-effect localization both read from the one UnitModelEn.yaml.
         /// </summary>
-        public static GlobalLocalization LocalizationModel(DirectorySource dirsorc)
+        public static GlobalLocalization LocalizationModel(DirectorySource directorySource)
         {
-            GlobalLocalization loc = new GlobalLocalization(dirsorc);
+            GlobalLocalization loc = new GlobalLocalization(directorySource);
 
             loc.LocalizationFiles.AddLocaleFile(LBoL.Core.Locale.En, "UnitModelEn.yaml");
             return loc;
